@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
-using SMSMessage.SMSFields;
+using static SolroLor.SMSMessage.SMSFields;
 using System.IO.Ports;
 using System.Linq;
 using System.IO;

@@ -10,7 +10,7 @@ using System.Windows.Forms;
 using System.Diagnostics;
 using Phoenix.Utils;
 
-using SMSMessage.SMSFields;
+using static SolroLor.SMSMessage.SMSFields;
 
 namespace SolroLor
 {

@@ -3,9 +3,9 @@ namespace SolroLor
     using System.Collections.Generic;
 
     /// <summary>
-    /// Named list type for ShortMessage items; it adds no members of its own.
+    /// Named list type for SMSMessage items; it adds no members of its own.
     /// </summary>
-    public class ShortMessageCollection : List<ShortMessage>
+    public class ShortMessageCollection : List<SMSMessage>
     {
     }
 }
