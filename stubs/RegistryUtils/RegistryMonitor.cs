@@ -64,7 +64,8 @@ namespace RegistryUtils
                     }
                 }
             }
-            catch (Exception ex)
+            // Mono aborts background threads when the program ends; that is no watch failure.
+            catch (Exception ex) when (!(ex is ThreadAbortException))
             {
                 watcher = null;
                 ErrorEventHandler handler = Error;
