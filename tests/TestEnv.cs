@@ -8,7 +8,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Points Mono's machine registry and LocalApplicationData at a fresh folder. Mono reads
+    /// Runs the tests in a fresh folder, which holds Mono's machine registry, LocalApplicationData,
+    /// the smslock store and the stand-ins' logs, with stubs/ on PATH. Mono reads
     /// MONO_REGISTRY_PATH once, at the process's first registry call, so every test that touches
     /// the registry calls Init first.
     /// </summary>
@@ -21,6 +22,26 @@ namespace Tests
             Directory.CreateDirectory(Root);
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Root, "registry"));
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Root, "data"));
+            Environment.SetEnvironmentVariable("PATH", Stubs + ":" + Environment.GetEnvironmentVariable("PATH"));
+            Directory.SetCurrentDirectory(Root);
+        }
+
+        public static readonly string Stubs = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs"));
+
+        /// <summary>
+        /// The service starts that the net.exe stand-in has recorded, as soon as there are
+        /// expected of them, else after three seconds.
+        /// </summary>
+        public static int ServiceStarts(int expected)
+        {
+            string log = Path.Combine(Root, "net.log");
+            for (int waited = 0; ; waited += 100)
+            {
+                int count = File.Exists(log) ? File.ReadAllLines(log).Length : 0;
+                if (count >= expected || waited >= 3000)
+                    return count;
+                System.Threading.Thread.Sleep(100);
+            }
         }
 
         public static void Init()

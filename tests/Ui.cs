@@ -18,8 +18,16 @@ namespace Tests
             Exception error = null;
             Thread thread = new Thread(() =>
             {
-                using (new Mutex(true, "SMSAppMutex"))
+                // Screens of earlier tests may still hold the mutex open, so it is taken by waiting.
+                using (Mutex mutex = new Mutex(false, "SMSAppMutex"))
                 {
+                    try
+                    {
+                        mutex.WaitOne();
+                    }
+                    catch (AbandonedMutexException)
+                    {
+                    }
                     try
                     {
                         body();
@@ -48,6 +56,19 @@ namespace Tests
         {
             form.Controls[name].Text = text;
             Application.DoEvents();
+        }
+
+        /// <summary>
+        /// Handles the screen's messages until done is true or ms milliseconds have passed.
+        /// </summary>
+        public static bool PumpUntil(Func<bool> done, int ms = 5000)
+        {
+            for (int waited = 0; !done() && waited < ms; waited += 50)
+            {
+                Application.DoEvents();
+                Thread.Sleep(50);
+            }
+            return done();
         }
 
         public static void Click(Form form, string name)

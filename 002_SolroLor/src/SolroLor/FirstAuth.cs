@@ -339,6 +339,9 @@ namespace SolroLor
             // ends the application.
             if (contineNextWindow == false)
             {
+                // Application.Exit raises FormClosing on this form again, and Mono's does not
+                // guard against that, so this handler runs once.
+                this.FormClosing -= new System.Windows.Forms.FormClosingEventHandler(this.FirstAuth_FormClosing);
                 Application.Exit();
             }
         }

@@ -71,8 +71,8 @@ namespace SolroLor
         byte[] NULL2;
         private RegistryUtils.RegistryMonitor registryMonitor;
         /// <summary>
-        /// Set to 1 by any registry change notification. After that, closing never restarts the
-        /// service.
+        /// Set to 1 by any registry change notification, and by OnClosing once it has started the
+        /// service. After that, closing never restarts the service.
         /// </summary>
         int stopServiceOnExit;
 
@@ -253,6 +253,9 @@ namespace SolroLor
             {
                 if (stopServiceOnExit == 0)
                 {
+                    // Application.Exit below raises Closing on this form again, and Mono's does not
+                    // guard against that: the service is started once.
+                    stopServiceOnExit = 1;
                     ProcessStartInfo info = new ProcessStartInfo("net.exe");
                     info.WindowStyle = ProcessWindowStyle.Hidden;
                     info.CreateNoWindow = true;
