@@ -67,7 +67,6 @@ namespace RegistryUtils
             // Mono aborts background threads when the program ends; that is no watch failure.
             catch (Exception ex) when (!(ex is ThreadAbortException))
             {
-                watcher = null;
                 ErrorEventHandler handler = Error;
                 if (handler != null)
                     handler(this, new ErrorEventArgs(ex));
