@@ -14,6 +14,8 @@ namespace Tests
         {
             Ui.Run(() =>
             {
+                string store = Path.Combine(TestEnv.Root, "smslock.txt");
+                string stored = File.Exists(store) ? File.ReadAllText(store) : null;
                 var form = new FirstAuth();
                 var submit = Ui.Get<Button>(form, "SubmitButton");
                 var error = Ui.Get<Label>(form, "ErrorBox");
@@ -33,7 +35,7 @@ namespace Tests
                 Ui.Click(form, "SubmitButton");
                 Assert.Equal(form.Controls["labelCharInvalid"].Text, error.Text);
                 Assert.False(form.IsDisposed);
-                Assert.False(File.Exists(Path.Combine(TestEnv.Root, "smslock.txt")));
+                Assert.Equal(stored, File.Exists(store) ? File.ReadAllText(store) : null);
             });
         }
 
