@@ -19,6 +19,7 @@ namespace Tests
                 var form = new FirstAuth();
                 var submit = Ui.Get<Button>(form, "SubmitButton");
                 var error = Ui.Get<Label>(form, "ErrorBox");
+                Assert.Same(form.Controls["CreateLockPhrase"], form.ActiveControl);
 
                 Ui.Type(form, "CreateLockPhrase", "open sesame");
                 Ui.Type(form, "ConfirmLockPhrase", "open sesam");
@@ -111,6 +112,7 @@ namespace Tests
             Ui.Run(() =>
             {
                 var form = Open();
+                Assert.Same(form.Controls["Papentry"], form.ActiveControl);
                 int starts = TestEnv.ServiceStarts(0);
                 Ui.Type(form, "Papentry", "not the phrase");
 
