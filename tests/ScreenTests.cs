@@ -16,6 +16,7 @@ namespace Tests
             {
                 string store = Path.Combine(TestEnv.Root, "smslock.txt");
                 string stored = File.Exists(store) ? File.ReadAllText(store) : null;
+                Environment.SetEnvironmentVariable("SELFNUMSAVE", null);
                 var form = new FirstAuth();
                 var submit = Ui.Get<Button>(form, "SubmitButton");
                 var error = Ui.Get<Label>(form, "ErrorBox");
@@ -35,6 +36,13 @@ namespace Tests
                 Assert.True(submit.Enabled);
                 Ui.Click(form, "SubmitButton");
                 Assert.Equal(form.Controls["labelCharInvalid"].Text, error.Text);
+                Assert.False(form.IsDisposed);
+
+                // Without the SIM's number, smslock.dll refuses it, and the phrase is not stored.
+                Ui.Type(form, "CreateLockPhrase", "open sesame");
+                Ui.Type(form, "ConfirmLockPhrase", "open sesame");
+                Ui.Click(form, "SubmitButton");
+                Assert.Equal(form.Controls["labelSetSIMFailed"].Text, error.Text);
                 Assert.False(form.IsDisposed);
                 Assert.Equal(stored, File.Exists(store) ? File.ReadAllText(store) : null);
             });

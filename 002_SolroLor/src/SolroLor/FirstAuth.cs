@@ -254,11 +254,11 @@ namespace SolroLor
 
             // Set SIM plus phone number
             uint uRet2 = StartPTL(18, 0, selfnumsave, selfnumsave.Length, NULL2, NULL2, NULL2, NULL2, NULL2, NULL2, NULL2, NULL2, NULL2, NULL2);
-            // A failure here does not stop the phrase from being stored; its message stays unless
-            // the phrase call below also fails.
+            // A failure here shows its message and stops before the phrase is stored.
             if (uRet2 != 0)
             {
                 ErrorBox.Text = labelSetSIMFailed.Text;
+                return;
             }
 
             // Set the password
