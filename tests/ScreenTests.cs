@@ -129,6 +129,8 @@ namespace Tests
                 Assert.Equal(form.Controls["labelAttempPrompt"].Text + "2", form.Controls["FailCount"].Text);
                 Ui.Click(form, "btSend");
                 Assert.False(form.IsDisposed);
+                // As when another process holds SMSAppMutex: the screen cannot release it.
+                System.Threading.Mutex.OpenExisting("SMSAppMutex").ReleaseMutex();
                 Ui.Click(form, "btSend");
 
                 Assert.Equal("1", Environment.GetEnvironmentVariable("PAPFAILED"));

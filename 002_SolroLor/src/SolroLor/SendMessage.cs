@@ -226,12 +226,12 @@ namespace SolroLor
                     {
                         mutex = Mutex.OpenExisting(mutexName);
                         mutex.ReleaseMutex();
-                        Close();
                     }
                     catch (Exception ex)
                     {
                         Log.WriteLog(LogLevel.Debug, "Exception caught: ", ex);
                     }
+                    Close();
                 }
             }
             else
