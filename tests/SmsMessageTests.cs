@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using SolroLor;
 using Xunit;
 using static SolroLor.SMSMessage.SMSFields;
@@ -25,20 +26,24 @@ namespace Tests
         [Fact]
         public void UnpackReadsSenderAndTextOfReceivedPdu()
         {
-            byte[] received =
+            byte[] header =
             {
                 0x07, 0x91, 0x94, 0x71, 0x01, 0x67, 0x00, 0xF0, // service centre address
                 0x04,                                           // SMS-DELIVER
                 0x07, 0x81, 0x94, 0x21, 0x43, 0x05,             // sender 4912345
                 0x00, 0x00,                                     // protocol, coding scheme
                 0x62, 0x21, 0x31, 0x21, 0x80, 0x00, 0x00,       // time stamp
-                0x05, 0xE8, 0x32, 0x9B, 0xFD, 0x06,             // "hello"
             };
 
-            SMSMessage sms = SMSPacker.Unpack(received);
+            byte[] hello = { 0x05, 0xE8, 0x32, 0x9B, 0xFD, 0x06 };
+
+            SMSMessage sms = SMSPacker.Unpack(header.Concat(hello).ToArray());
 
             Assert.Equal("4912345", sms.PhoneNumber);
             Assert.Equal("hello", sms.Message);
+            // Seven characters leave seven fill bits in the last byte, which are no character.
+            byte[] unlocks = { 0x07, 0x75, 0x37, 0xFB, 0x3D, 0x5E, 0xCF, 0x01 };
+            Assert.Equal("unlocks", SMSPacker.Unpack(header.Concat(unlocks).ToArray()).Message);
         }
 
         [Fact]

@@ -228,10 +228,10 @@ namespace SolroLor
                     byte[] src = new byte[bin.Length - idx];
                     Array.Copy(bin, idx, src, 0, bin.Length - idx);
 
-                    // All remaining bytes are decoded as 7-bit characters; userLength is not used
-                    // to cut off trailing fill bits.
+                    // All remaining bytes are decoded as 7-bit characters; userLength cuts off the
+                    // trailing fill bits.
                     byte[] ud = SMSMessage.SMSFields.Repack(src, 8, 7);
-                    string message = Encoding.ASCII.GetString(ud, 0, ud.Length);
+                    string message = Encoding.ASCII.GetString(ud, 0, userLength);
                     return new SMSMessage(address, message);
                 }
             }
