@@ -281,7 +281,7 @@ namespace Phoenix.Utils
 					localTime.Hour.ToString("00"),
 					localTime.Minute.ToString("00"),
 					localTime.Second.ToString("00"),
-					localTime.Millisecond.ToString("0000"),
+					localTime.Millisecond.ToString("000"),
 					utcTime.ToString("%z"));
 				sbTemp.AppendFormat(" [{0}] <P:{1}, T:{2}>  Message: {3}", 
 					logLevel,
