@@ -147,7 +147,13 @@ namespace SolroLor
                         }
                     }
                 }
+                infD1Key.Close();
             }
+            infDSKey.Close();
+            inf1Key.Close();
+            infMKey.Close();
+            infP2PMKey.Close();
+            infSPMKey.Close();
         }
 
         private void OnError(object sender, ErrorEventArgs e)
