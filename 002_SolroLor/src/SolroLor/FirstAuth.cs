@@ -323,8 +323,8 @@ namespace SolroLor
             {
                 // ReleaseMutex throws when this thread does not own the mutex; that exception is
                 // only logged.
-                mutex = Mutex.OpenExisting(mutexName);
-                mutex.ReleaseMutex();
+                using (mutex = Mutex.OpenExisting(mutexName))
+                    mutex.ReleaseMutex();
             }
             catch (Exception ex)
             {

@@ -63,8 +63,8 @@ namespace SolroLor
         {
             try
             {
-                mutex = Mutex.OpenExisting(mutexName);
-                mutex.ReleaseMutex();
+                using (mutex = Mutex.OpenExisting(mutexName))
+                    mutex.ReleaseMutex();
             }
             catch (Exception ex)
             {
@@ -258,8 +258,8 @@ namespace SolroLor
 
             try
             {
-                mutex = Mutex.OpenExisting(mutexName);
-                mutex.ReleaseMutex();
+                using (mutex = Mutex.OpenExisting(mutexName))
+                    mutex.ReleaseMutex();
             }
             catch (Exception ex)
             {

@@ -189,8 +189,8 @@ namespace SolroLor
         {
             try
             {
-                mutex = Mutex.OpenExisting(mutexName);
-                mutex.ReleaseMutex();
+                using (mutex = Mutex.OpenExisting(mutexName))
+                    mutex.ReleaseMutex();
             }
             catch (Exception ex)
             {
@@ -230,8 +230,8 @@ namespace SolroLor
                     //the mutex and opening the outer dialog.
                     try
                     {
-                        mutex = Mutex.OpenExisting(mutexName);
-                        mutex.ReleaseMutex();
+                        using (mutex = Mutex.OpenExisting(mutexName))
+                            mutex.ReleaseMutex();
                     }
                     catch (Exception ex)
                     {
@@ -270,8 +270,8 @@ namespace SolroLor
 
                     try
                     {
-                        mutex = Mutex.OpenExisting(mutexName);
-                        mutex.ReleaseMutex();
+                        using (mutex = Mutex.OpenExisting(mutexName))
+                            mutex.ReleaseMutex();
                     }
                     catch (Exception ex)
                     {
@@ -436,8 +436,8 @@ namespace SolroLor
 
             try
             {
-                mutex = Mutex.OpenExisting(mutexName);
-                mutex.ReleaseMutex();
+                using (mutex = Mutex.OpenExisting(mutexName))
+                    mutex.ReleaseMutex();
             }
             catch (Exception ex)
             {
