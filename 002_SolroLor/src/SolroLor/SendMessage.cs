@@ -79,9 +79,9 @@ namespace SolroLor
         public SendMessage()
         {
             // The same path that OnRegChanged opens one level at a time.
-            string strWowRegistry = @"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\IBMPMSVC\Parameters\Notification";
+            string notificationKeyPath = @"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\IBMPMSVC\Parameters\Notification";
 
-            registryMonitor = new RegistryUtils.RegistryMonitor(strWowRegistry);
+            registryMonitor = new RegistryUtils.RegistryMonitor(notificationKeyPath);
             registryMonitor.RegChanged += new EventHandler(this.OnRegChanged);
             registryMonitor.Error += new ErrorEventHandler(this.OnError);
             registryMonitor.Start();
@@ -108,31 +108,31 @@ namespace SolroLor
 
             int wirelessType2Switch;
 
-            Microsoft.Win32.RegistryKey infPMMKey =
+            Microsoft.Win32.RegistryKey localMachineKey =
                         Microsoft.Win32.Registry.LocalMachine;
 
-            Microsoft.Win32.RegistryKey infSPMKey =
-                  infPMMKey.OpenSubKey("SYSTEM");
-            Microsoft.Win32.RegistryKey infP2PMKey =
-                  infSPMKey.OpenSubKey("CurrentControlSet");
-            Microsoft.Win32.RegistryKey infMKey =
-                  infP2PMKey.OpenSubKey("Services");
-            Microsoft.Win32.RegistryKey inf1Key =
-                  infMKey.OpenSubKey("IBMPMSVC");
-            Microsoft.Win32.RegistryKey infDSKey =
-                  inf1Key.OpenSubKey("Parameters");
-            Microsoft.Win32.RegistryKey infD1Key =
-                  infDSKey.OpenSubKey("Notification");
+            Microsoft.Win32.RegistryKey systemKey =
+                  localMachineKey.OpenSubKey("SYSTEM");
+            Microsoft.Win32.RegistryKey controlSetKey =
+                  systemKey.OpenSubKey("CurrentControlSet");
+            Microsoft.Win32.RegistryKey servicesKey =
+                  controlSetKey.OpenSubKey("Services");
+            Microsoft.Win32.RegistryKey pmServiceKey =
+                  servicesKey.OpenSubKey("IBMPMSVC");
+            Microsoft.Win32.RegistryKey parametersKey =
+                  pmServiceKey.OpenSubKey("Parameters");
+            Microsoft.Win32.RegistryKey notificationKey =
+                  parametersKey.OpenSubKey("Notification");
 
-            if (infD1Key != null)
+            if (notificationKey != null)
             {
-                foreach (string value in infD1Key.GetValueNames())
+                foreach (string value in notificationKey.GetValueNames())
                 {
                     if (value == "Type2")
                     {
                         // The cast assumes a DWORD value. A value of another kind throws
                         // InvalidCastException.
-                        wirelessType2Switch = (int)infD1Key.GetValue(value);
+                        wirelessType2Switch = (int)notificationKey.GetValue(value);
 
                         WriteLog("", "Wireless switch Type2 query: " + wirelessType2Switch.ToString());
 
@@ -147,13 +147,13 @@ namespace SolroLor
                         }
                     }
                 }
-                infD1Key.Close();
+                notificationKey.Close();
             }
-            infDSKey.Close();
-            inf1Key.Close();
-            infMKey.Close();
-            infP2PMKey.Close();
-            infSPMKey.Close();
+            parametersKey.Close();
+            pmServiceKey.Close();
+            servicesKey.Close();
+            controlSetKey.Close();
+            systemKey.Close();
         }
 
         private void OnError(object sender, ErrorEventArgs e)
