@@ -81,8 +81,7 @@ namespace CheckWWANStatus
             {
                 if (receiveNow.WaitOne(timeout, false))
                 {
-                    string input = port.ReadExisting();
-                    buffer += input;
+                    buffer += port.ReadExisting();
                 }
                 else
                 {
@@ -131,17 +130,17 @@ namespace CheckWWANStatus
                 
             string comPort = "0";
                 
-            RegistryKey rk = Registry.LocalMachine;
-            RegistryKey subkey = rk.OpenSubKey("HARDWARE");
-            RegistryKey subsubkey = subkey.OpenSubKey("DEVICEMAP");
-            RegistryKey subsubsubkey = subsubkey.OpenSubKey("SERIALCOMM");
+            RegistryKey localMachineKey = Registry.LocalMachine;
+            RegistryKey hardwareKey = localMachineKey.OpenSubKey("HARDWARE");
+            RegistryKey deviceMapKey = hardwareKey.OpenSubKey("DEVICEMAP");
+            RegistryKey serialCommKey = deviceMapKey.OpenSubKey("SERIALCOMM");
             string PortName = "";
 
             try
             {
                 // Without a SERIALCOMM map there are no serial ports to probe, so the result is
                 // the same as a missing modem.
-                if (subsubsubkey == null)
+                if (serialCommKey == null)
                 {
                     Trace.WriteLine("SERIALCOMM key not found");
                     csKey.SetValue("WWANActive", 1, RegistryValueKind.DWord);
@@ -152,12 +151,11 @@ namespace CheckWWANStatus
                     
                 // Only the value named for this device is used; if several match, the last one
                 // read wins.
-                foreach (string name in subsubsubkey.GetValueNames())
+                foreach (string name in serialCommKey.GetValueNames())
                 {
                     if (name == @"\Device\lnvomdm0")
                     {
-                        string val = (string)subsubsubkey.GetValue(name);
-                        comPort = val;
+                        comPort = (string)serialCommKey.GetValue(name);
                         Trace.WriteLine("detected device mgr port " + comPort);
                     }
                 }
@@ -176,12 +174,11 @@ namespace CheckWWANStatus
                 comPort = "0";
                 try
                 {
-                    foreach (string name in subsubsubkey.GetValueNames())
+                    foreach (string name in serialCommKey.GetValueNames())
                     {
                         if (name == @"\Device\lnvocard0")
                         {
-                            string val = (string)subsubsubkey.GetValue(name);
-                            comPort = val;
+                            comPort = (string)serialCommKey.GetValue(name);
                             Trace.WriteLine("detected device mgr port " + comPort);
                         }
                     }
@@ -196,12 +193,11 @@ namespace CheckWWANStatus
                     comPort = "0";
                     try
                     {
-                        foreach (string name in subsubsubkey.GetValueNames())
+                        foreach (string name in serialCommKey.GetValueNames())
                         {
                             if (name == @"\Device\lnvomdm20")
                             {
-                                string val = (string)subsubsubkey.GetValue(name);
-                                comPort = val;
+                                comPort = (string)serialCommKey.GetValue(name);
                                 Trace.WriteLine("detected device mgr port " + comPort);
                             }
                         }
@@ -220,10 +216,10 @@ namespace CheckWWANStatus
                     }
                 }
             }
-            rk.Close();
-            subkey.Close();
-            subsubkey.Close();
-            subsubsubkey.Close();
+            localMachineKey.Close();
+            hardwareKey.Close();
+            deviceMapKey.Close();
+            serialCommKey.Close();
 
             Trace.WriteLine("WWAN card found at " + PortName);
             Trace.WriteLine("WWAN is " + (wwanOn ? "ON" : "OFF"));
