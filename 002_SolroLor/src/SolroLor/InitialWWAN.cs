@@ -220,8 +220,7 @@ namespace SolroLor
             {
                 if (receiveNow.WaitOne(timeout, false))
                 {
-                    string newBuffer = port.ReadExisting();
-                    buffer += newBuffer;
+                    buffer += port.ReadExisting();
                 }
                 else
                 {

@@ -401,8 +401,7 @@ namespace SolroLor
                 // timeout in total.
                 if (receiveNow.WaitOne(timeout, false))
                 {
-                    string newBuffer = port.ReadExisting();
-                    buffer += newBuffer;
+                    buffer += port.ReadExisting();
                 }
                 else
                 {
