@@ -30,14 +30,14 @@ namespace SolroLor
             receiveNow = new AutoResetEvent(false);
             InitializeComponent();
 
-            Microsoft.Win32.RegistryKey runKey =
+            Microsoft.Win32.RegistryKey currentUserKey =
                         Microsoft.Win32.Registry.CurrentUser;
 
-            Microsoft.Win32.RegistryKey softKey =
-                  runKey.OpenSubKey("Software");
+            Microsoft.Win32.RegistryKey softwareKey =
+                  currentUserKey.OpenSubKey("Software");
             // This key may be missing, so the next lookup is guarded against null.
             Microsoft.Win32.RegistryKey lenovoKey =
-                  softKey.OpenSubKey("Lenovo");
+                  softwareKey.OpenSubKey("Lenovo");
             Microsoft.Win32.RegistryKey mbcKey =
                   lenovoKey != null ? lenovoKey.OpenSubKey("MobileBroadbandConnect") : null;
 
@@ -48,8 +48,8 @@ namespace SolroLor
 			
             // All opened keys are closed here. mbcInstalled has already captured the only result
             // needed.
-            runKey.Close();
-            softKey.Close();
+            currentUserKey.Close();
+            softwareKey.Close();
             if (lenovoKey != null)
                 lenovoKey.Close();
             if (mbcKey != null)
