@@ -163,8 +163,8 @@ namespace SolroLor
                     else serviceCenterAddressLength = smsFields.serviceCenterAddress[0];
                     smsLength += serviceCenterAddressLength;
 
-                    int protocolLength = 1;
-                    smsLength += protocolLength;
+                    int validityPeriodLength = 1;
+                    smsLength += validityPeriodLength;
 
                     int addressLength = smsFields.address.Length;
                     smsLength += addressLength;
@@ -172,23 +172,22 @@ namespace SolroLor
                     int userDataLength = smsFields.userData.Length;
                     smsLength += userDataLength;
 
-                    byte[] Packed = new byte[smsLength];
+                    byte[] packed = new byte[smsLength];
                     int idx = 0;
-                    Array.Copy(smsFields.serviceCenterAddress, 0, Packed, idx, serviceCenterAddressLength);
+                    Array.Copy(smsFields.serviceCenterAddress, 0, packed, idx, serviceCenterAddressLength);
                     idx += serviceCenterAddressLength;
-                    Packed[idx++] = smsFields.tpduTypeId;
-                    Packed[idx++] = smsFields.messageReference;
-                    Array.Copy(smsFields.address, 0, Packed, idx, addressLength);
+                    packed[idx++] = smsFields.tpduTypeId;
+                    packed[idx++] = smsFields.messageReference;
+                    Array.Copy(smsFields.address, 0, packed, idx, addressLength);
                     idx += addressLength;
-                    Packed[idx++] = smsFields.protocolId;
-                    Packed[idx++] = smsFields.dataCodingScheme;
-                    // Only one byte of validityPeriod is written, since the length used here is
-                    // protocolLength.
-                    Array.Copy(smsFields.validityPeriod, 0, Packed, idx, protocolLength);
-                    idx += protocolLength;
-                    Packed[idx++] = smsFields.userDataLength;
-                    Array.Copy(smsFields.userData, 0, Packed, idx, userDataLength);
-                    return Packed;
+                    packed[idx++] = smsFields.protocolId;
+                    packed[idx++] = smsFields.dataCodingScheme;
+                    // Only the first byte of validityPeriod is written, as validityPeriodLength is 1.
+                    Array.Copy(smsFields.validityPeriod, 0, packed, idx, validityPeriodLength);
+                    idx += validityPeriodLength;
+                    packed[idx++] = smsFields.userDataLength;
+                    Array.Copy(smsFields.userData, 0, packed, idx, userDataLength);
+                    return packed;
                 }
 
                 /// <summary>
@@ -215,7 +214,7 @@ namespace SolroLor
 
                     // Steps over the protocol id; the byte read next is the data coding scheme.
                     idx++;
-                    byte protocolIdx = bin[idx];
+                    byte dataCodingScheme = bin[idx];
                     idx++;
 
                     byte[] sctimestamp = new byte[SMSFields.SCTS_LENGTH];
