@@ -271,7 +271,7 @@ namespace Phoenix.Utils
 				
 				DateTime localTime = DateTime.Now;
 				TimeZone timeZone = TimeZone.CurrentTimeZone;
-				DateTime utcTime = timeZone.ToLocalTime(localTime);
+				DateTime zoneTime = timeZone.ToLocalTime(localTime);
 				
 				StringBuilder sbTemp = new StringBuilder();
 				sbTemp.AppendFormat("{0}-{1}-{2} {3}:{4}:{5}.{6} TZ{7}",
@@ -282,7 +282,7 @@ namespace Phoenix.Utils
 					localTime.Minute.ToString("00"),
 					localTime.Second.ToString("00"),
 					localTime.Millisecond.ToString("000"),
-					utcTime.ToString("%z"));
+					zoneTime.ToString("%z"));
 				sbTemp.AppendFormat(" [{0}] <P:{1}, T:{2}>  Message: {3}", 
 					logLevel,
 					Process.GetCurrentProcess().Id,
