@@ -76,7 +76,7 @@ namespace SolroLor
             resources.ApplyResources(this.SubmitButton, "SubmitButton");
             this.SubmitButton.Name = "SubmitButton";
             this.SubmitButton.UseVisualStyleBackColor = true;
-            this.SubmitButton.Click += new System.EventHandler(this.btSend_Click);
+            this.SubmitButton.Click += new System.EventHandler(this.SubmitButton_Click);
             // 
             // label1
             // 
@@ -100,7 +100,7 @@ namespace SolroLor
             // 
             resources.ApplyResources(this.CreateLockPhrase, "CreateLockPhrase");
             this.CreateLockPhrase.Name = "CreateLockPhrase";
-            this.CreateLockPhrase.TextChanged += new System.EventHandler(this.tbMessage_TextChanged);
+            this.CreateLockPhrase.TextChanged += new System.EventHandler(this.LockPhrase_TextChanged);
             // 
             // label3
             // 
@@ -116,7 +116,7 @@ namespace SolroLor
             // 
             resources.ApplyResources(this.ConfirmLockPhrase, "ConfirmLockPhrase");
             this.ConfirmLockPhrase.Name = "ConfirmLockPhrase";
-            this.ConfirmLockPhrase.TextChanged += new System.EventHandler(this.tbMessage_TextChanged);
+            this.ConfirmLockPhrase.TextChanged += new System.EventHandler(this.LockPhrase_TextChanged);
             // 
             // ErrorBox
             // 
@@ -210,14 +210,14 @@ namespace SolroLor
 
             ErrorBox.Text = "";
 
-            // Submit stays disabled until tbMessage_TextChanged sees equal, non-empty entries with
+            // Submit stays disabled until LockPhrase_TextChanged sees equal, non-empty entries with
             // no space at either end.
             SubmitButton.Enabled = false;
             this.Show();
         }
 
         // Validates phrase
-        private void btSend_Click(object sender, EventArgs e)
+        private void SubmitButton_Click(object sender, EventArgs e)
         {
             if (CreateLockPhrase.Text != ConfirmLockPhrase.Text)
             {
@@ -275,7 +275,7 @@ namespace SolroLor
             this.Close();
         }
 
-        private void tbMessage_TextChanged(object sender, EventArgs e)
+        private void LockPhrase_TextChanged(object sender, EventArgs e)
         {
             if (CreateLockPhrase.Text != ConfirmLockPhrase.Text)
             {
