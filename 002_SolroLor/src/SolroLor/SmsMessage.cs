@@ -53,7 +53,7 @@ namespace SolroLor
             public byte[] address;
             public byte protocolId;
             public byte dataCodingScheme;
-            public byte[] serviceCenterTimeStamp = new byte[7];
+            public byte[] serviceCenterTimeStamp = new byte[SCTS_LENGTH];
             public byte[] validityPeriod = new byte[7];
             public byte userDataLength;
             public byte[] userData;
