@@ -165,7 +165,7 @@ namespace CheckWWANStatus
                 CheckWWANPort(PortName);
                 Trace.WriteLine("now using device mgr lnvomdm0 port " + PortName);
             }
-            catch (Exception ex1)
+            catch (Exception)
             {
                 // Each fallback starts with a fresh SerialPort and comPort reset to "0", so a
                 // missing device name makes CheckWWANPort fail on that port name and fall through
@@ -187,7 +187,7 @@ namespace CheckWWANStatus
                     CheckWWANPort(PortName);
                     Trace.WriteLine("now using device mgr lnvocard0 port " + PortName);                        
                 }
-                catch (Exception ex2)
+                catch (Exception)
                 {
                     ClosePort();
                     comPort = "0";
@@ -206,7 +206,7 @@ namespace CheckWWANStatus
                         CheckWWANPort(PortName);
                         Trace.WriteLine("now using device mgr lnvomdm20 port " + PortName);
                     }
-                    catch (Exception ex3)
+                    catch (Exception)
                     {
                         ClosePort();
                         Trace.WriteLine("WWAN card not present");
